@@ -8,13 +8,17 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using AutoUpdaterDotNET;
 using GalmeTor.PelmeVik.AESUtils;
-using GalmeTor.PelmeVik.CognitoModel;
+using GalmeTor.PelmeVik.Controller;
 using GalmeTor.PelmeVik.DAL;
-using GalmeTor.PelmeVik.DAL.DatiBilancio;
+using GalmeTor.PelmeVik.ObjectModel;
 using GalmeTor.PelmeVik.Properties;
 using GalmeTor.PelmeVik.Utils;
 using Newtonsoft.Json;
@@ -24,6 +28,82 @@ namespace GalmeTor.PelmeVik.Forms
 {
     public partial class frmMain : Form
     {
+        #region Campi
+
+        private readonly string _sharedSecret = "<SHARED_SECRET>";
+        private readonly string _utenteWindows = Environment.UserName;
+        private readonly string _filePasswordSalvatePerUtente = @"C:\GBCloud\Prog\UserDatiSalvatiPerUtente.gb";
+        private readonly string _fileIsaAperti = @"C:\GBCloud\Prog\IsaAperti.gb";
+        private readonly string _fileAccediComeAssistenzaGB = @"C:\GBCloud\Prog\AccediComeAssistenzaGB.gb";
+        // Indirizzi dell'ufficio da cui è permesso l'accesso come assistenza: solo confrontati.
+        private readonly string _indirizzoIPinterno = "198.51.100.10";
+        private readonly string _indirizzoIPinterno2 = "198.51.100.11";
+        private readonly string GbpaghewebExe = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "GbPagheWeb.exe");
+
+        private readonly string xmlUrlUltimaVersione = "https://www.vendor.example/ftpnet/-update-/PelmeVik.xml";
+        private readonly string _currentVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+        private readonly System.Timers.Timer _timerUpdate = new System.Timers.Timer(60 * 60 * 1000);
+
+        private readonly string _cartellaDiDestinazione = @"C:\GBCloud\Prog";
+        private readonly string[] _listaFileDaScaricareSempre = { "www.vendor.example/ftpnet/Prog/ASTE404_X64.zip" };
+        private readonly string[] _listaFileWordpadServer = { "www.vendor.example/ftpnet/Prog/Wordpad/wordpad.zip" };
+        private readonly string _pathDllSevenZipSharp = Path.GetDirectoryName(Application.ExecutablePath) + "\\SevenZipSharp.dll";
+        private readonly string _pathServerDllSevenZipSharp = "https://www.vendor.example/ftpnet/Prog/SevenZipSharp.dll";
+        private readonly string _pathSelFileDaCloudRemote = "https://www.vendor.example/ftpnet/Prog/SelFileDaCloud.exe";
+        private readonly string _pathSelFileDaCloudLocal = Opz.Opzioni.PathFileMessaggi + "\\SelFileDaCloud.exe";
+
+        private readonly ControllaFile _controllaFile = new ControllaFile();
+        private readonly ControllaFile _controllaTelematici = new ControllaFile();
+        private readonly ControllaFile _controllaMessaggi = new ControllaFile();
+        private readonly ControllaFile _controllaDownload = new ControllaFile();
+        private readonly ControllaFile _controllaFatturaElettronica = new ControllaFile();
+        private readonly ControllaFile _controllaSupporto = new ControllaFile();
+        private readonly ControllaFile _controllaServiziMassiviAde = new ControllaFile();
+
+        private UtenteCloud _user;
+        private frmLauncher _launcher;
+        private bool _launcherChiuso;
+        private bool _scaricamentoInCorso;
+        private Thread _thread;
+        private bool _connessioneOK;
+        private int _contaConnessioniKO;
+        private int _contaTimer;
+        private int _contaUpdate;
+        private int _minutiInattivita;
+        private string _oldUser = string.Empty;
+        private string _oldPwd = string.Empty;
+        private string _oldDenominazione = string.Empty;
+
+        // Esito dell'ultimo TestConnessione, salvato con la sessione.
+        private long _ping = -1;
+        private double _velocitaMb;
+        private int _checkBandaDebole;
+
+        private enum OpzioniUiGrafico
+        {
+            ErroreConnessione = 0,
+            Nothing
+        }
+
+        private enum OpzioneFocusSalvataggio
+        {
+            Close = 0,
+            Save
+        }
+
+        [DllImport("user32.dll")]
+        private static extern void keybd_event(byte bVk, byte bScan, uint dwFlags, UIntPtr dwExtraInfo);
+
+        [DllImport("user32.dll")]
+        private static extern bool SetForegroundWindow(IntPtr hWnd);
+
+        #endregion
+
+        public frmMain()
+        {
+            InitializeComponent();
+        }
+
         #region Funzioni e metodi
 
         private void SalvaLoginErrato(AmbienteWebSessioneErrata sessioneErrata)
@@ -76,10 +156,265 @@ namespace GalmeTor.PelmeVik.Forms
                 Console.WriteLine(ex.StackTrace);
             }
         }
+
+        private void AbilitaGestionePassword(UtenteCloud utente)
+        {
+            // Cambio e recupero della password solo per un utente che esiste.
+            bool utenteEsistente = utente != null && !string.IsNullOrEmpty(utente.Username);
+            lblCambiaPassword.Enabled = utenteEsistente;
+            lblPasswordDimenticata.Enabled = utenteEsistente;
+        }
+
+        private void AgganciaEvento()
+        {
+            AutoUpdater.ApplicationExitEvent += AutoUpdater_ApplicationExitEvent;
+        }
+
+        private void AutoUpdater_ApplicationExitEvent()
+        {
+            //chiudo la sessione aperta prima di uscire per l'aggiornamento
+            if (IsUserCollegato(true, false))
+                DisconnettiSessione(true);
+            Application.Exit();
+        }
+
+        private void AggiornaUIDenominazione(string denominazione)
+        {
+            lblDenominazione.Text = denominazione;
+        }
+
+        private void AggiornaUiGrafico(OpzioniUiGrafico opzione)
+        {
+            cmdLogin.Enabled = opzione != OpzioniUiGrafico.ErroreConnessione;
+        }
+
+        private void AggiornaUiGraficoCtrlDisabilitato()
+        {
+            lblCtrlInattivita.Visible = _minutiInattivita == 0;
+        }
+
+        private void ElaboraFile(string file)
+        {
+            // I file di flag dell'aggiornamento forzato sono gestiti da tmrCtrlFileUpdate_Tick.
+            string nomeFile = Path.GetFileName(file);
+            if (nomeFile.Equals("ChiusuraGbPerUpdate.Msg", StringComparison.OrdinalIgnoreCase)
+                || nomeFile.Equals("AnnullatoChiusuraGbPerUpdate.gb", StringComparison.OrdinalIgnoreCase))
+                return;
+
+            //messaggio dalla sessione cloud: lo leggo, cancello il file e lo visualizzo
+            string messaggio = File.ReadAllText(file);
+            File.Delete(file);
+            MessageBox.Show(this, messaggio, "GB Cloud Start", MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
+
+        private void ForzaDisconnessione()
+        {
+            Utils.Utils.Log("Sessione disconnessa per aggiornamento richiesto da un altro utente");
+        }
+
+        private string GetIPAddressV2()
+        {
+            return NetworkInterface.GetAllNetworkInterfaces()
+                .SelectMany(scheda => scheda.GetIPProperties().UnicastAddresses)
+                .Select(indirizzo => indirizzo.Address)
+                .FirstOrDefault(indirizzo => indirizzo.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork && !IPAddress.IsLoopback(indirizzo))
+                ?.ToString() ?? string.Empty;
+        }
+
+        private string GetMacAddress()
+        {
+            return NetworkInterface.GetAllNetworkInterfaces()
+                .Where(scheda => scheda.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+                .Select(scheda => scheda.GetPhysicalAddress().ToString())
+                .FirstOrDefault(mac => mac.Length > 0) ?? string.Empty;
+        }
+
+        private string GetRisoluzioneMonitorPrincipale()
+        {
+            return Screen.PrimaryScreen.Bounds.Width + "x" + Screen.PrimaryScreen.Bounds.Height;
+        }
+
+        private bool IsInternetAvailable()
+        {
+            return NetworkInterface.GetIsNetworkAvailable();
+        }
+
+        private bool IsNewVersionAvailable(string currentVersion, string latestVersion)
+        {
+            return new Version(latestVersion) > new Version(currentVersion);
+        }
+
+        private bool IsUserCollegato(bool verificaSessione, bool verificaConnessione)
+        {
+            if (verificaSessione && !Utils.Utils.SessioneAttiva)
+                return false;
+
+            if (verificaConnessione)
+                return _launcher != null && _launcher.Rc.Connected == 1;
+
+            return _launcher != null && !_launcher.IsDisposed;
+        }
+
+        private void MappaDatiPerSalvataggioSessione(OpzioneFocusSalvataggio opzione, bool isProvenienzaDaTestVelocita)
+        {
+            //nessun utente ha ancora effettuato il login
+            if (_user == null)
+                return;
+
+            Sessione sessione = new Sessione
+            {
+                IdTsc = _user.IdTsc,
+                Username = _user.Username,
+                IpCloud = _user.CloudIpAddress,
+                DataSessione = DateTime.Now,
+                IndirizzoIpPubblico = _user.IndirizzoIpPubblico,
+                NomePc = Environment.MachineName,
+                SessioneAttiva = opzione == OpzioneFocusSalvataggio.Save ? 1 : 0,
+                VersioneCloudStart = Application.ProductVersion,
+                CheckBandaDebole = _checkBandaDebole,
+                Ping = _ping,
+                VelocitaMb = _velocitaMb,
+                SistemaOperativo = Environment.OSVersion.ToString(),
+                ServerId = _user.ServerId,
+                IdCloud = _user.IdCloud
+            };
+            new DalWrapper().SalvaSessioneUtente(sessione, isProvenienzaDaTestVelocita);
+        }
+
+        private void MessaggioPasswordScaduta(UtenteCloud utente)
+        {
+            MessageBox.Show(this, "La password è scaduta: è necessario cambiarla.", "GB Cloud Start", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            frmCambiaPassword frm = new frmCambiaPassword(utente.Username);
+            frm.ShowDialog(this);
+        }
+
+        private void TestConnessione()
+        {
+            try
+            {
+                using (Ping ping = new Ping())
+                {
+                    PingReply risposta = ping.Send("www.vendor.example", 2000);
+                    _ping = risposta.Status == IPStatus.Success ? risposta.RoundtripTime : -1;
+                }
+            }
+            catch (Exception)
+            {
+                _ping = -1;
+            }
+
+            try
+            {
+                Stopwatch cronometro = Stopwatch.StartNew();
+                byte[] dati;
+                using (WebClient client = new WebClient())
+                {
+                    dati = client.DownloadData("https://www.vendor.example/speedtest");
+                }
+                cronometro.Stop();
+
+                _velocitaMb = dati.Length * 8 / 1000000.0 / Math.Max(cronometro.Elapsed.TotalSeconds, 0.001);
+                _checkBandaDebole = _velocitaMb < 1 ? 1 : 0;
+                string velocita = "Velocità: " + _velocitaMb.ToString("0.0", System.Globalization.CultureInfo.GetCultureInfo("it-IT")) + " Mb/s";
+                BeginInvoke(new Action(() => lblVelocita.Text = velocita));
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+            }
+        }
+
+        private void ValorizzaIndirizzoPubblico()
+        {
+            try
+            {
+                using (WebClient client = new WebClient())
+                {
+                    _user.IndirizzoIpPubblico = client.DownloadString("https://vendor.example/ip").Trim();
+                }
+            }
+            catch (WebException ex)
+            {
+                Console.WriteLine(ex.Message);
+            }
+        }
+
+        private void VisualizzaMessaggioBackupProgrammato(ServerCloud server)
+        {
+            lblMessaggio.Text = $"Backup programmato del server il giorno {server.GiornoBackup} alle ore {server.OraBackup} ({server.SchedulazioneGiorni}): in quel momento non sarà possibile lavorare.";
+            grbxMessaggio.Visible = true;
+        }
         #endregion
 
 
         #region Eventi
+        private async void cmdLogin_Click(object sender, EventArgs e)
+        {
+            if (!_connessioneOK)
+                return;
+
+            if (txtUtente.Text.Length == 0 || txtPassword.Text.Length == 0)
+            {
+                MessageBox.Show(this, "Inserire nome utente e password.", "GB Cloud Start", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+
+            DalWrapper dal = new DalWrapper();
+            _user = await dal.GetUtenteCloud(txtUtente.Text, txtPassword.Text);
+            if (_user == null || string.IsNullOrEmpty(_user.Username))
+            {
+                //la password può essere salvata solo come MD5 (dopo un cambio password)
+                UtenteCloud utenteMd5 = await dal.GetUtenteCloud(txtUtente.Text, string.Empty);
+                if (utenteMd5 != null && utenteMd5.PasswordMD5 == Crypto.GetMd5Hash(txtPassword.Text))
+                {
+                    _user = utenteMd5;
+                }
+                else
+                {
+                    SalvaLoginErrato(new AmbienteWebSessioneErrata { IdFase = 1, Mac = GetMacAddress(), Username = txtUtente.Text, TipoLogin = "PelmeVik" });
+                    MessageBox.Show(this, "Nome utente o password errati.", "GB Cloud Start", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    return;
+                }
+            }
+
+            string rifiuto = null;
+            if (_user.attivo == 0 || _user.AttivoUtenteSpecifico == 0)
+                rifiuto = _user.messaggioattivo;
+            else if (_user.ServerAbilitato == 0)
+                rifiuto = _user.ServerNote;
+            else if (_user.IsServerInManutenzione == 1)
+                rifiuto = _user.MessaggioManutenzione;
+            else if (dal.ControlloBackupInCorso(_user.CloudIpAddress))
+                rifiuto = "È in corso la copia di backup del server, riprovare più tardi.";
+            if (rifiuto != null)
+            {
+                MessageBox.Show(this, rifiuto, "GB Cloud Start", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+
+            _user.Password = txtPassword.Text;
+
+            //salvo le credenziali lette da CheckForStoredCredential e txtUtente_Leave
+            RegistryWrapper objWriteReg = new RegistryWrapper();
+            string suffisso = File.Exists(_filePasswordSalvatePerUtente) ? "-" + _utenteWindows : string.Empty;
+            string utenteCifrato = Crypto.EncryptStringAES(txtUtente.Text, _sharedSecret);
+            objWriteReg.Write("GBCloudUser" + suffisso, chkSavePassword.Checked ? utenteCifrato : string.Empty);
+            objWriteReg.Write("GBCloudPassword" + suffisso, chkSavePassword.Checked ? Crypto.EncryptStringAES(txtPassword.Text, _sharedSecret) : string.Empty);
+            objWriteReg.Write("GBCloudOnlyUser" + suffisso, chkSavePassword.Checked ? string.Empty : utenteCifrato);
+
+            ModalitaAvvio.Assistenza = chkAssistenzaGB.Checked;
+            ValorizzaIndirizzoPubblico();
+            CtrlRisoluzione();
+            ControllaBetaWebView2(_user);
+
+            string tipoCloud = _user.TipoCloud.Trim().ToLower();
+            _launcher = tipoCloud == "azure" || tipoCloud == "galmetor" ? new frmLauncherAzure(_user) : new frmLauncher(_user);
+            _launcher.Show();
+            DisableLogin();
+            MappaDatiPerSalvataggioSessione(OpzioneFocusSalvataggio.Save, false);
+            new Thread(TestConnessione) { IsBackground = true }.Start();
+        }
+
         private void cmdOpzioni_Click(object sender, EventArgs e)
         {
             frmOpzioni frmOpzioni = new frmOpzioni();
@@ -97,6 +432,11 @@ namespace GalmeTor.PelmeVik.Forms
             {
                 //ignore
             }
+        }
+
+        private void cmdPagheWeb_Click(object sender, EventArgs e)
+        {
+            ApriPagheWeb();
         }
 
         private void cmdTerminaSessione_Click(object sender, EventArgs e)
@@ -125,6 +465,14 @@ namespace GalmeTor.PelmeVik.Forms
 
         private void fsw_Created(object sender, FileSystemEventArgs e)
         {
+        }
+
+        private async void frmMain_Load(object sender, EventArgs e)
+        {
+            FormLoad();
+            ControllaAggiornamenti();
+            await CheckForStoredCredential();
+            AggiornaUiGraficoCtrlDisabilitato();
         }
 
         private void gbMessaggio_VisibleChanged(object sender, EventArgs e)

@@ -1,0 +1,7 @@
+namespace GalmeTor.PelmeVik.Utils
+{
+    public static class ModalitaAvvio
+    {
+        public static bool Assistenza;
+    }
+}
