@@ -46,7 +46,7 @@ namespace GalmeTor.PelmeVik.PelmeVikService {
         }
         
         public GalmeTor.PelmeVik.PelmeVikService.ServiceMethod1Response ServiceMethod1(GalmeTor.PelmeVik.PelmeVikService.ServiceMethod1Request request) {
-            return base.Channel.ServiceMethod1(request);
+            return GalmeTor.PelmeVik.WsAccessDatF4.SenzaContesto.Esegui(() => this.Channel.ServiceMethod1(request));
         }
     }
 }

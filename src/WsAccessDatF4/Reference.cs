@@ -33,11 +33,32 @@ namespace GalmeTor.PelmeVik.WsAccessDatF4 {
         }
         
         public System.Data.DataSet GB_Execute_Query_DS(string pQuery, string pPassword, ref string pErrore) {
-            return base.Channel.GB_Execute_Query_DS(pQuery, pPassword, ref pErrore);
+            string errore = pErrore;
+            System.Data.DataSet ds = SenzaContesto.Esegui(() => this.Channel.GB_Execute_Query_DS(pQuery, pPassword, ref errore));
+            pErrore = errore;
+            return ds;
         }
         
         public void GB_Execute_NoQuery(string pQuery, string pPassword) {
-            base.Channel.GB_Execute_NoQuery(pQuery, pPassword);
+            SenzaContesto.Esegui(() => { this.Channel.GB_Execute_NoQuery(pQuery, pPassword); return true; });
+        }
+    }
+    
+    /// <summary>
+    /// Sotto Mono la chiamata sincrona del canale attende un completamento inviato al SynchronizationContext
+    /// del chiamante: dal thread dell'interfaccia attenderebbe fino al timeout, quindi si esegue senza contesto.
+    /// </summary>
+    internal static class SenzaContesto {
+        
+        internal static T Esegui<T>(System.Func<T> chiamata) {
+            System.Threading.SynchronizationContext contesto = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+            try {
+                return chiamata();
+            }
+            finally {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(contesto);
+            }
         }
     }
 }
