@@ -128,7 +128,7 @@ namespace GalmeTor.PelmeVik.Tests
         {
             Ui.Esegui((form, dialoghi) =>
             {
-                dialoghi.Risposte = new System.Func<Form, bool>[] { f => f is frmCambiaPassword && Chiudi(f) };
+                dialoghi.Risposte = new System.Func<Form, System.Action>[] { f => f is frmCambiaPassword ? f.Close : (System.Action)null };
                 TextBox txtUtente = Ui.Campo<TextBox>(form, "txtUtente");
                 GroupBox grbxMessaggio = Ui.Campo<GroupBox>(form, "grbxMessaggio");
 
@@ -152,12 +152,6 @@ namespace GalmeTor.PelmeVik.Tests
                 Ui.Evento(form, "txtUtente_Leave");
                 Ui.Attendi(() => txtUtente.Enabled && !Ui.Campo<Label>(form, "lblCambiaPassword").Enabled);
             });
-        }
-
-        internal static bool Chiudi(Form form)
-        {
-            form.Close();
-            return true;
         }
     }
 }

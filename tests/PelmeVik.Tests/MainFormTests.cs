@@ -103,6 +103,25 @@ namespace GalmeTor.PelmeVik.Tests
         }
 
         [Fact]
+        public void DopoIMinutiDiInattivitaLaSessioneVieneDisconnessa()
+        {
+            Ui.Esegui((form, dialoghi) =>
+            {
+                dialoghi.Risposte = new Func<Form, Action>[] { f => f is frmOpzioni ? () =>
+                {
+                    Ui.Campo<NumericUpDown>(f, "numMinutiInattivita").Value = 1;
+                    Ui.Clicca(f, "cmdOK");
+                } : (Action)null };
+                Ui.Evento(form, "cmdOpzioni_Click");
+                Ui.Login(form, "mario.rossi", "Rossi2024!");
+                Ui.Attendi(() => !Ui.Campo<Button>(form, "cmdLogin").Visible);
+
+                Ui.Attendi(() => dialoghi.Messaggi.Contains("La sessione è stata disconnessa per inattività."), 90);
+                Assert.True(Ui.Campo<Button>(form, "cmdLogin").Visible);
+            });
+        }
+
+        [Fact]
         public void EsciDalMenuChiudeLaFinestra()
         {
             Ui.Esegui((form, dialoghi) =>

@@ -54,7 +54,7 @@ namespace GalmeTor.PelmeVik.Tests
                     {
                         errore = ex;
                     }
-                    dialoghi.Risposte = new Func<Form, bool>[0];
+                    dialoghi.Risposte = new Func<Form, Action>[0];
                     Application.OpenForms.Cast<Form>().Where(f => f != form).ToList().ForEach(f => f.Dispose());
                     form.Dispose();
                     dialoghi.Dispose();
@@ -105,6 +105,11 @@ namespace GalmeTor.PelmeVik.Tests
             Chiama(oggetto, gestore, oggetto, EventArgs.Empty);
         }
 
+        public static void Clicca(Form form, string pulsante)
+        {
+            Campo<Button>(form, pulsante).PerformClick();
+        }
+
         public static void Login(frmMain form, string utente, string password)
         {
             Campo<TextBox>(form, "txtUtente").Text = utente;
@@ -121,7 +126,8 @@ namespace GalmeTor.PelmeVik.Tests
 
         public readonly List<string> Messaggi = new List<string>();
         public DialogResult RispostaMessaggi = DialogResult.OK;
-        public Func<Form, bool>[] Risposte = new Func<Form, bool>[0];
+        /// <summary>Per ogni finestra aperta: l'azione che la gestisce, o null.</summary>
+        public Func<Form, Action>[] Risposte = new Func<Form, Action>[0];
 
         public Dialoghi()
         {
@@ -146,8 +152,13 @@ namespace GalmeTor.PelmeVik.Tests
                     Messaggi.Add(Ui.Campo<string>(form, "msgbox_text"));
                     form.DialogResult = RispostaMessaggi;
                 }
-                else if (Risposte.Any(risposta => risposta(form)))
-                    _gestite.Add(form);
+                else
+                {
+                    // L'azione si esegue fuori dal Tick: le finestre modali che apre sono gestite a loro volta.
+                    Action azione = Risposte.Select(risposta => risposta(form)).FirstOrDefault(a => a != null);
+                    if (azione != null && _gestite.Add(form))
+                        form.BeginInvoke(azione);
+                }
             }
         }
 
