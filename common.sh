@@ -11,8 +11,8 @@ if [ ${#mancanti[@]} -gt 0 ]; then
     apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${mancanti[@]}" >/dev/null
 fi
 bash "$ROOT/stubs/setup.sh"
-dotnet build "$ROOT/tests/PelmeVik.Tests" -c Release -nologo -v q | grep -E "error|Warn.*[1-9]|Errori" || true
-dotnet build "$ROOT/stubs/Server" -c Release -nologo -v q | grep -E "error" || true
+dotnet build "$ROOT/tests/PelmeVik.Tests" -c Release -nologo -v q -clp:ErrorsOnly
+dotnet build "$ROOT/stubs/Server" -c Release -nologo -v q -clp:ErrorsOnly
 gcc -shared -fPIC -o "$BIN/libuser32.so" "$ROOT/stubs/user32/user32.c" -lX11 -lXss -lXtst
 # Il programma cerca AutoUpdater.NET.dll con un percorso Windows: sotto Mono è questo nome di file.
 cp "$BIN/AutoUpdater.NET.dll" "$BIN\\AutoUpdater.NET.dll"

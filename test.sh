@@ -3,7 +3,8 @@
 source "$(dirname "$0")/common.sh"
 TESTBIN=$ROOT/tests/PelmeVik.Tests/bin/Release/net48
 cp "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/* "$BIN/libuser32.so" "$TESTBIN/"
-rm -rf "$ROOT/run/test" && mkdir -p "$ROOT/run/test" && cd "$ROOT/run/test"
+# Il runner lavora nella cartella dei test: lì i percorsi Windows diventano file, tolti a ogni esecuzione.
+rm -rf "$TESTBIN"/C:* "$TESTBIN"/c:* && cd "$TESTBIN"
 set +e
 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$TESTBIN/xunit.console.exe" "$TESTBIN/PelmeVik.Tests.dll" -noshadow 2>&1 | tee output.txt
 esito=${PIPESTATUS[0]}
