@@ -6,7 +6,7 @@ cp "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/n
 # Il runner lavora nella cartella dei test: lì i percorsi Windows diventano file, tolti a ogni esecuzione.
 rm -rf "$TESTBIN"/C:* "$TESTBIN"/c:* && cd "$TESTBIN"
 set +e
-xvfb-run -a -s "-screen 0 1280x1024x24" mono "$TESTBIN/xunit.console.exe" "$TESTBIN/PelmeVik.Tests.dll" -noshadow 2>&1 | tee output.txt
+xvfb-run -a -s "-screen 0 1280x1024x24" mono "$TESTBIN/xunit.console.exe" "$TESTBIN/PelmeVik.Tests.dll" -noshadow -noappdomain 2>&1 | tee output.txt
 esito=${PIPESTATUS[0]}
 riga=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" output.txt | tail -1)
 totale=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<< "$riga"); errori=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<< "$riga")
