@@ -12,6 +12,8 @@ if [ ! -f "$cartella/stub.pfx" ]; then
         -addext "subjectAltName=${san%,}" -addext "basicConstraints=critical,CA:TRUE" \
         -keyout "$cartella/stub.key" -out "$cartella/stub.crt" 2>/dev/null
     openssl pkcs12 -export -in "$cartella/stub.crt" -inkey "$cartella/stub.key" -out "$cartella/stub.pfx" -passout pass:
+fi
+if ! cmp -s "$cartella/stub.crt" /usr/local/share/ca-certificates/pelmevik-stub.crt; then
     cp "$cartella/stub.crt" /usr/local/share/ca-certificates/pelmevik-stub.crt
     update-ca-certificates >/dev/null 2>&1
     cert-sync /etc/ssl/certs/ca-certificates.crt >/dev/null
