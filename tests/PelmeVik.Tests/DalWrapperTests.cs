@@ -35,6 +35,22 @@ namespace GalmeTor.PelmeVik.Tests
         }
 
         [Fact]
+        public void UnServerSconosciutoAllHeartbeatNonEDisponibile()
+        {
+            Server.Query("update Utenti_Tsc set ServerId = @p0 where Id = 106", Guid.NewGuid().ToString());
+            try
+            {
+                UtenteCloud utente = _dal.GetUtenteCloud("giulia.conti", "Conti2024!").Result;
+                Assert.Equal(0, utente.ServerAbilitato);
+                Assert.Equal("Server non disponibile. Indirizzo IP non corretto.", utente.ServerNote);
+            }
+            finally
+            {
+                Server.Query("update Utenti_Tsc set ServerId = @p0 where Id = 106", "1b0c6a3e-5d2f-4c7a-9e11-0a1b2c3d4e01");
+            }
+        }
+
+        [Fact]
         public void DatiDelServerBackupEIndirizzoPaghe()
         {
             ServerCloud server = _dal.GetDatiCloud("cloud01.example");
