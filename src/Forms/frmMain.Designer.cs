@@ -16,6 +16,8 @@ namespace GalmeTor.PelmeVik.Forms
             if (disposing && (components != null))
             {
                 components.Dispose();
+                // Sotto Mono NotifyIcon(IContainer) non entra nel contenitore: senza questo la finalizza l'uscita, a X già chiuso.
+                notifyIcon.Dispose();
             }
             base.Dispose(disposing);
         }
