@@ -13,6 +13,8 @@ fi
 bash "$ROOT/stubs/setup.sh"
 dotnet build "$ROOT/tests/PelmeVik.Tests" -c Release -nologo -v q -clp:ErrorsOnly
 dotnet build "$ROOT/stubs/Server" -c Release -nologo -v q -clp:ErrorsOnly
+dotnet build "$ROOT/stubs/PelmeVikSetup" -c Release -nologo -v q -clp:ErrorsOnly
+cp "$ROOT/stubs/PelmeVikSetup/bin/Release/net48/PelmeVikSetup.exe" "$ROOT/stubs/www/ftpnet/-update-/"
 gcc -shared -fPIC -o "$BIN/libuser32.so" "$ROOT/stubs/user32/user32.c" -lX11 -lXss -lXtst
 # Il programma cerca AutoUpdater.NET.dll con un percorso Windows: sotto Mono è questo nome di file.
 cp "$BIN/AutoUpdater.NET.dll" "$BIN\\AutoUpdater.NET.dll"

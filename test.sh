@@ -3,6 +3,7 @@
 source "$(dirname "$0")/common.sh"
 TESTBIN=$ROOT/tests/PelmeVik.Tests/bin/Release/net48
 cp "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/* "$BIN/libuser32.so" "$TESTBIN/"
+cp "$BIN/AutoUpdater.NET.dll" "$TESTBIN\\AutoUpdater.NET.dll"
 # Il runner lavora nella cartella dei test: lì i percorsi Windows diventano file, tolti a ogni esecuzione.
 rm -rf "$TESTBIN"/C:* "$TESTBIN"/c:* && cd "$TESTBIN"
 set +e

@@ -1,5 +1,8 @@
+using System;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
+using AutoUpdaterDotNET;
 using GalmeTor.PelmeVik.Forms;
 using Xunit;
 
@@ -27,6 +30,19 @@ namespace GalmeTor.PelmeVik.Tests
 
                     Ui.Chiama(form, "CheckForUpdates", Ui.Campo<string>(form, "_currentVersion"));
                     dialoghi.AttendiMessaggio("È disponibile una nuova versione dell'applicazione");
+
+                    // Sì con una sessione aperta: parte il setup, la sessione è chiusa e il programma esce.
+                    // Il gestore è quello di questo form soltanto, come nel programma che ha un solo frmMain.
+                    typeof(AutoUpdater).GetField("ApplicationExitEvent", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+                    File.Delete("PelmeVikSetup.log");
+                    Server.Query("delete from Utenti_Tsc_Sessioni_storico where Username = @p0", "mario.rossi");
+                    Ui.Login(form, "mario.rossi", "Rossi2024!");
+                    Ui.Attendi(() => !Ui.Campo<Button>(form, "cmdLogin").Visible);
+                    dialoghi.RispostaMessaggi = DialogResult.Yes;
+                    Ui.Evento(form, "controllaAggiornamentiToolStripMenuItem_Click");
+                    Ui.Attendi(() => File.Exists("PelmeVikSetup.log"));
+                    Assert.NotEqual(DBNull.Value, Server.Query("select dataFineSessione from Utenti_Tsc_Sessioni_storico where Username = @p0", "mario.rossi").Rows[0][0]);
+                    Assert.True(form.IsDisposed);
                 }
                 finally
                 {
