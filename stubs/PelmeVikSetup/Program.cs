@@ -5,7 +5,7 @@ using System.IO;
 
 static class Program
 {
-    static void Main(string[] args)
+    static void Main()
     {
         File.AppendAllText("PelmeVikSetup.log", "Setup di PelmeVik eseguito " + DateTime.Now.ToString("s") + Environment.NewLine);
     }
