@@ -283,11 +283,11 @@ namespace GalmeTor.PelmeVik.DAL
                     query = "Select Utenti_Tsc.*,TAB_UTE.AbilitaVersioneBETA,TAB_UTE.IdanaclickGuid,TAB_UTE.DES_DEN_UTE, TAB_UTE.DES_PWD_LIC from Utenti_Tsc left outer join TAB_UTE on Utenti_TSC.Licenza=TAB_UTE.DES_LIC where Id={0}";
                     DataRow rowsUte = _client.GB_Execute_Query_DS(Crypto.EncryptStringAES(string.Format(query, userCloud.IdTsc), _sharedSecret),
                                                                          _passwordWsGb,
-                                                                         ref pErrore).Tables[0].Rows[0];
+                                                                         ref pErrore).Tables[0].Rows.Cast<DataRow>().FirstOrDefault();
 
                     if (rowsUte != null)
                     {
-                        userCloud.IndirizziIpCloud_Id = Convert.ToInt32(rowsUte["IndirizziIpCloud_Id"]);
+                        userCloud.IndirizziIpCloud_Id = rowsUte["IndirizziIpCloud_Id"] == DBNull.Value ? 0 : Convert.ToInt32(rowsUte["IndirizziIpCloud_Id"]);
                         userCloud.ExePath = rowsUte["Path"].ToString();
                         userCloud.WorkDir = rowsUte["WorkingDir"].ToString();
                         userCloud.Domain = rowsUte["Dominio"].ToString();

@@ -204,7 +204,7 @@ public partial class frmMain : Form
 			}
 			if (!File.Exists(@"C:\GBCloud\Prog\UseWebView2.gb"))
 			{
-				File.Create(@"C:\GBCloud\Prog\UseWebView2.gb");
+				File.Create(@"C:\GBCloud\Prog\UseWebView2.gb").Dispose();
 			}
 		}
 		catch (Exception)
@@ -348,7 +348,7 @@ public partial class frmMain : Form
 			{
 				Cursor.Current = Cursors.WaitCursor;
 				MappaDatiPerSalvataggioSessione(0, false);
-				if (_launcher.Rc.Connected.ToString() == "1")
+				if (_launcher != null && _launcher.Rc.Connected.ToString() == "1")
 				{
 					_launcher.Rc.RequestClose();
 				}
@@ -386,6 +386,12 @@ public partial class frmMain : Form
 		catch (Exception ex)
 		{
 			Trace.TraceInformation("Errore durante la disconnessione " + DateTime.Now.ToString() + " " + ex.StackTrace);
+			SplashForm.CloseWithCursor();
+			Cursor.Current = Cursors.Default;
+			if (_user != null)
+			{
+				MessageBox.Show(this, "Si è verificato un errore durante la disconnessione!", "GB Cloud Start", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+			}
 		}
 	}
 
@@ -440,7 +446,7 @@ public partial class frmMain : Form
         try
         {
             //scrivo il file versionegbwebbrowser.gb
-            File.Create(@"C:\GBCloud\Prog\VersioneGbWebBrowser.gb");
+            File.Create(@"C:\GBCloud\Prog\VersioneGbWebBrowser.gb").Dispose();
         }
         catch (Exception)
         {

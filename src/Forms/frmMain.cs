@@ -766,7 +766,9 @@ namespace GalmeTor.PelmeVik.Forms
                 return;
 
             //controllo solo per vedere se il file esiste.
-            if (File.Exists(@"c:\gbcloud\messaggi\ChiusuraGbPerUpdate.Msg"))
+            // While a forced-update dialog is open no other one is opened: the tick goes on to the
+            // cancel check below.
+            if (File.Exists(@"c:\gbcloud\messaggi\ChiusuraGbPerUpdate.Msg") && Application.OpenForms["frmMessForzaUpdate"] == null)
             {
                 try
                 {
@@ -830,6 +832,20 @@ namespace GalmeTor.PelmeVik.Forms
                 if (Path.GetExtension(@"c:\gbcloud\messaggi\AnnullatoChiusuraGbPerUpdate.gb").ToUpper() == ".GB" &&
                     File.Exists(@"c:\gbcloud\messaggi\AnnullatoChiusuraGbPerUpdate.gb"))
                 {
+                    // With no forced-update dialog open there is nothing to cancel: the file is
+                    // removed and the timer keeps running.
+                    if (Application.OpenForms["frmMessForzaUpdate"] == null)
+                    {
+                        try
+                        {
+                            File.Delete(@"c:\gbcloud\messaggi\AnnullatoChiusuraGbPerUpdate.gb");
+                        }
+                        catch (Exception)
+                        {
+                        }
+                        return;
+                    }
+
                     // The timer is stopped while the dialog closes and the message box is up, so a
                     // new tick cannot re-enter this code.
                     tmrCtrlFileUpdate.Enabled = false;

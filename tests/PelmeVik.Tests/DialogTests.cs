@@ -136,6 +136,9 @@ namespace GalmeTor.PelmeVik.Tests
                     testo = Ui.Campo<Label>(f, "lblMessaggio").Text;
                     Ui.Clicca(f, pulsante);
                 } : (Action)null };
+                // Un annullamento senza richiesta aperta si toglie e non ferma il controllo.
+                File.WriteAllText(@"c:\gbcloud\messaggi\AnnullatoChiusuraGbPerUpdate.gb", string.Empty);
+                Ui.Attendi(() => !File.Exists(@"c:\gbcloud\messaggi\AnnullatoChiusuraGbPerUpdate.gb"));
                 Ui.Login(form, "mario.rossi", "Rossi2024!");
                 Ui.Attendi(() => !Ui.Campo<Button>(form, "cmdLogin").Visible);
 

@@ -86,6 +86,21 @@ namespace GalmeTor.PelmeVik.Tests
                     Assert.Equal(1, Server.Query("select id from Utenti_Tsc_Sessioni_storico where Username = @p0 and dataFineSessione is not null", utente[0]).Rows.Count);
                 }
                 Assert.Empty(dialoghi.Messaggi);
+
+                // Se il server non risponde alla disconnessione, l'attesa si chiude con un messaggio.
+                Server.Query("update IndirizziIp_Cloud set DominioDC = 'localhost:1' where Id = 1");
+                try
+                {
+                    Ui.Login(form, "mario.rossi", "Rossi2024!");
+                    Ui.Attendi(() => Launcher(form) != null && !LoginAttivo(form));
+                    Ui.Evento(form, "cmdTerminaSessione_Click");
+                    dialoghi.AttendiMessaggio("Si è verificato un errore durante la disconnessione!");
+                    Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is SplashForm);
+                }
+                finally
+                {
+                    Server.Query("update IndirizziIp_Cloud set DominioDC = 'dc01.example' where Id = 1");
+                }
             });
         }
 
