@@ -84,24 +84,24 @@ public partial class frmMain : Form
 		}
 		else
 		{
-			string text = "GBCloudOnlyUser";
+			string chiaveSoloUtente = "GBCloudOnlyUser";
 			if (File.Exists(_filePasswordSalvatePerUtente))
 			{
-				text = "GBCloudOnlyUser-" + _utenteWindows;
+				chiaveSoloUtente = "GBCloudOnlyUser-" + _utenteWindows;
 			}
-			if (!string.IsNullOrEmpty(registryWrapper.Read(text)) && _connessioneOK)
+			if (!string.IsNullOrEmpty(registryWrapper.Read(chiaveSoloUtente)) && _connessioneOK)
 			{
-				username = Crypto.DecryptStringAES(registryWrapper.Read(text), _sharedSecret);
+				username = Crypto.DecryptStringAES(registryWrapper.Read(chiaveSoloUtente), _sharedSecret);
 				if (!string.IsNullOrEmpty(username))
 				{
-					txtUtente.Text = Crypto.DecryptStringAES(registryWrapper.Read(text), _sharedSecret);
+					txtUtente.Text = Crypto.DecryptStringAES(registryWrapper.Read(chiaveSoloUtente), _sharedSecret);
 					utenteCloud = await dal.GetUtenteCloud(txtUtente.Text, string.Empty);
 					if (utenteCloud != null)
 					{
-						ServerCloud datiCloudServer2 = dal.GetDatiCloud(utenteCloud.CloudIpAddress);
-						if (datiCloudServer2.Programmato == 1)
+						ServerCloud datiCloudServer = dal.GetDatiCloud(utenteCloud.CloudIpAddress);
+						if (datiCloudServer.Programmato == 1)
 						{
-							VisualizzaMessaggioBackupProgrammato(datiCloudServer2);
+							VisualizzaMessaggioBackupProgrammato(datiCloudServer);
 						}
 						if (utenteCloud.PasswordScaduta == 1)
 						{
@@ -142,7 +142,7 @@ public partial class frmMain : Form
 				Trace.TraceInformation("ControllaAggiornamenti error: " + ex.StackTrace);
 			}
 		}
-		bool flag = false;
+		bool autoUpdaterAggiornato = false;
 		try
 		{
 			File.Delete(Path.GetDirectoryName(Application.ExecutablePath) + "\\AutoUpdater.NET.dll.Canc");
@@ -171,7 +171,7 @@ public partial class frmMain : Form
 			}
 			else
 			{
-				flag = true;
+				autoUpdaterAggiornato = true;
 			}
 		}
 		catch (Exception)
@@ -184,7 +184,7 @@ public partial class frmMain : Form
 		AutoUpdater.LetUserSelectRemindLater = false;
 		AutoUpdater.OpenDownloadPage = false;
 		AutoUpdater.CurrentCulture = CultureInfo.CreateSpecificCulture("it-IT");
-		if (flag)
+		if (autoUpdaterAggiornato)
 		{
 			AgganciaEvento();
 		}
@@ -281,26 +281,26 @@ public partial class frmMain : Form
 			if (_user.TipoCloud.Trim().ToLower().Equals("azure") || _user.TipoCloud.Trim().ToLower().Equals("galmetor"))
 			{
 				Cursor.Current = Cursors.WaitCursor;
-				MappaDatiPerSalvataggioSessione(0, false);
-				if (((frmLauncherAzure)(object)_launcher) != null)
+				MappaDatiPerSalvataggioSessione(OpzioneFocusSalvataggio.Close, false);
+				if (_launcher != null)
 				{
-					if (((frmLauncherAzure)(object)_launcher).Rc.Connected.ToString() == "1")
+					if (_launcher.Rc.Connected.ToString() == "1")
 					{
-						((frmLauncherAzure)(object)_launcher).Rc.RequestClose();
+						_launcher.Rc.RequestClose();
 					}
 				}
 				SplashForm.OpenWithCursor(Utils.Costanti.Msg.DisconnessioneInCorso);
 				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(ControlloDomainController.GetProtocollo(_user.TipoCloud.Trim().ToLower()) + ControlloDomainController.GetIpDcGiusto(_user) + "/CloudServices/api/cloud/servicemethod1");
-				string result = string.Empty;
+				string jsonRichiesta = string.Empty;
 				if(ModalitaAvvio.Assistenza)
 				{
 					EnableLogin();
 				}
 				else
 				{
-					result = "\"Param1\": \"" + Crypto.EncryptStringAES(_user.Username, _sharedSecret) + "\", \"Param2\": \"" + Crypto.EncryptStringAES(_user.Password, _sharedSecret) + "\"";
-					result = "{" + result + "}";
-					var data = System.Text.Encoding.ASCII.GetBytes(result);
+					jsonRichiesta = "\"Param1\": \"" + Crypto.EncryptStringAES(_user.Username, _sharedSecret) + "\", \"Param2\": \"" + Crypto.EncryptStringAES(_user.Password, _sharedSecret) + "\"";
+					jsonRichiesta = "{" + jsonRichiesta + "}";
+					var data = System.Text.Encoding.ASCII.GetBytes(jsonRichiesta);
 					httpWebRequest.Method = "POST";
 					httpWebRequest.ContentType = "application/json";
 					httpWebRequest.ContentLength = data.Length;
@@ -347,7 +347,7 @@ public partial class frmMain : Form
 			else
 			{
 				Cursor.Current = Cursors.WaitCursor;
-				MappaDatiPerSalvataggioSessione(0, false);
+				MappaDatiPerSalvataggioSessione(OpzioneFocusSalvataggio.Close, false);
 				if (_launcher != null && _launcher.Rc.Connected.ToString() == "1")
 				{
 					_launcher.Rc.RequestClose();
@@ -370,10 +370,10 @@ public partial class frmMain : Form
 					_launcherChiuso = true;
 					_launcher = null;
 				}
-				ServiceMethod1Response response2 = pelmeVikService.ServiceMethod1(param);
+				ServiceMethod1Response rispostaServizio = pelmeVikService.ServiceMethod1(param);
 				Cursor.Current = Cursors.Default;
 				SplashForm.CloseWithCursor();
-				if (response2.Result == "OK")
+				if (rispostaServizio.Result == "OK")
 				{
 					EnableLogin();
 				}
@@ -464,7 +464,7 @@ public partial class frmMain : Form
         _connessioneOK = IsInternetAvailable();
         if (!_connessioneOK)
         {
-            AggiornaUiGrafico(0);
+            AggiornaUiGrafico(OpzioniUiGrafico.ErroreConnessione);
         }
 
         new StreamWriter(Path.GetDirectoryName(Application.ExecutablePath) + "\\GBCloudSyncStarted.gb").Close();
@@ -592,21 +592,21 @@ public partial class frmMain : Form
 			IsBackground = true
 		}.Start();
 		
-		OperatingSystem oSInfo = Environment.OSVersion;
-		if (oSInfo.Version.Major == 6 && oSInfo.Version.Minor < 2)
+		OperatingSystem sistemaOperativo = Environment.OSVersion;
+		if (sistemaOperativo.Version.Major == 6 && sistemaOperativo.Version.Minor < 2)
 		{
 			MessageBox.Show(this, "E' stato rilevato un sistema operativo non più supportato da Microsoft (Windows 7).\n\nPrima di continuare è necessario accertarsi che siano stati effettuati tutti gli aggiornamenti di Windows.\n\nIn caso contrario il GBCloud potrebbe non funzionare correttamente.\n\nSi ricorda che GalmeTor non garantisce più aggiornamenti ed assistenza per questo sistema operativo dopo il 31/05/2023. Si invita pertanto ad aggiornare il sistema operativo ad una versione successiva (consigliato Windows 11).", Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 		}
 		if (File.Exists(_fileAccediComeAssistenzaGB))
 		{
-			string iPAddressV = GetIPAddressV2();
-			if (iPAddressV == _indirizzoIPinterno || iPAddressV == _indirizzoIPinterno2)
+			string indirizzoIp = GetIPAddressV2();
+			if (indirizzoIp == _indirizzoIPinterno || indirizzoIp == _indirizzoIPinterno2)
 			{
 				chkAssistenzaGB.Visible = true;
 			}
 		}
 
-        _timerUpdate.Elapsed += (System.Timers.ElapsedEventHandler)((sender, e) => CheckForUpdates(_currentVersion));
+        _timerUpdate.Elapsed += (sender, e) => CheckForUpdates(_currentVersion);
         _timerUpdate.Start();
 	}
 
