@@ -147,7 +147,7 @@ namespace GalmeTor.PelmeVik.Forms
                     using (StreamReader streamReader = new StreamReader(response.GetResponseStream()))
                     {
                         // The response body is read and then thrown away.
-                        string result = streamReader.ReadToEnd();
+                        streamReader.ReadToEnd();
                     }
                 }
             }
@@ -564,8 +564,8 @@ namespace GalmeTor.PelmeVik.Forms
                 {
                     // A simulated key press followed by a key release switches Caps Lock off.
                     // Nothing is sent when it is already off.
-                    keybd_event((byte)Keys.CapsLock, 0x45, 0x1, (UIntPtr)0);
-                    keybd_event((byte)Keys.CapsLock, 0x45, 0x1 | 0x2, (UIntPtr)0);
+                    keybd_event((byte)Keys.CapsLock, 0x45, 0x1, UIntPtr.Zero);
+                    keybd_event((byte)Keys.CapsLock, 0x45, 0x1 | 0x2, UIntPtr.Zero);
                 }
             }
             catch (Exception)
@@ -645,14 +645,13 @@ namespace GalmeTor.PelmeVik.Forms
                     }
                 }
 
-                long lastInputTime = IdleTimeFinder.GetIdleTime();
+                long millisecondiInattivo = IdleTimeFinder.GetIdleTime();
 
-                // Despite its name, this holds minutes. For example, 600000 ms idle gives 600000 /
-                // 1000 / 60 = 10.
-                int hoursIdle = Convert.ToInt32((lastInputTime / 1000) / 60);
+                // For example, 600000 ms idle gives 600000 / 1000 / 60 = 10 minutes.
+                int minutiInattivo = Convert.ToInt32((millisecondiInattivo / 1000) / 60);
                 // A value of 0 turns off the idle logout. The session is only ended if the user is
                 // still logged on.
-                if (_minutiInattivita > 0 && hoursIdle >= _minutiInattivita && IsUserCollegato(true, true))
+                if (_minutiInattivita > 0 && minutiInattivo >= _minutiInattivita && IsUserCollegato(true, true))
                 {
                     //disconnetto la sessione
                     DisconnettiSessione(false);
