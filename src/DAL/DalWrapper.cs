@@ -85,7 +85,7 @@ namespace GalmeTor.PelmeVik.DAL
 
         public bool GetBackupProgrammato(string  pIpCloud)
         {
-            bool backupPrgrammato = false;
+            bool backupProgrammato = false;
             string errore = string.Empty;
             try
             {
@@ -97,14 +97,14 @@ namespace GalmeTor.PelmeVik.DAL
                                                      ref errore);
                 if (ds.Tables[0].Rows.Count > 0)
                 {
-                    backupPrgrammato = true;
+                    backupProgrammato = true;
                 }
             }
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
             }
-            return backupPrgrammato;
+            return backupProgrammato;
         }
 
         public async Task<UtenteCloud> GetUtenteCloud(string username, string password)
@@ -189,10 +189,10 @@ namespace GalmeTor.PelmeVik.DAL
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
 
                     Utils.Utils.Log($"HeartBeat: {user.ServerId}");
-                    var teskResp = await client.GetAsync($"https://heartbeat.example/{user.ServerId}/cloud-start");
-                    var jsonSett = await teskResp.Content.ReadAsStringAsync();
+                    var risposta = await client.GetAsync($"https://heartbeat.example/{user.ServerId}/cloud-start");
+                    var jsonSett = await risposta.Content.ReadAsStringAsync();
 
-                    if (!teskResp.IsSuccessStatusCode)
+                    if (!risposta.IsSuccessStatusCode)
                     {
                         user.ServerNote = "Server non disponibile. Indirizzo IP non corretto.";
                         Utils.Utils.Log($"Errore chiamata: {jsonSett}");
